@@ -55,8 +55,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
             proj.ReevaluateIfNecessary();
             var instance = proj.CreateProjectInstance();
 
-            // A relative output name is resolved against the project directory, but the unresolved
-            // OutputSourceName is what reaches the generator.
+            // A relative output name is resolved against the project directory.
             var outputSource = Path.IsPathRooted(OutputSourceName) ? OutputSourceName :
                 proj.DirectoryPath + Path.DirectorySeparatorChar + OutputSourceName;
 
@@ -179,7 +178,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                 {
                     // The return value reports whether the generated marshalling source changed,
                     // and it becomes the task result.
-                    bIsModified = generator.Generate(res.CompiledAssembly.Location, flavors, dllNames, OutputSourceName);
+                    bIsModified = generator.Generate(res.CompiledAssembly.Location, flavors, dllNames, outputSource);
                 }
                 catch (System.Exception e)
                 {
