@@ -178,7 +178,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                                             throw new ApplicationException();
                                         }
                                     }
-                                    sbmi.AppendFormat("]");
+                                    sbmi.AppendFormat(")]");
                                 }
                                 sbmi.AppendFormat(" global::{0} {1}", TypeFullName(arg.ParameterType), arg.Name);
                             }
