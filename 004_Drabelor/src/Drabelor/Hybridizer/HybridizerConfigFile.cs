@@ -274,8 +274,8 @@ namespace Drabelor.Hybridizer
         }
 
         /// <summary>
-        /// XmlSerializer cannot write an array as an attribute, so declaring this string array as
-        /// an attribute makes serializing the class fail.
+        /// An array on an XmlAttribute is written as one space-separated list, so a profile name
+        /// cannot contain spaces.
         /// </summary>
         [XmlAttribute]
         public string[] Profiles { get; set; }
