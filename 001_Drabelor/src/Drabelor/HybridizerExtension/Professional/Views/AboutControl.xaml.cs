@@ -41,11 +41,11 @@ namespace Drabelor.HybridizerExtension.Professional.Views
         private void AboutControl_Loaded(object sender, RoutedEventArgs e)
         {
             Window parentWindow = Application.Current.MainWindow;
-            // Offsets by a quarter of the free space, not half, so the window sits toward the
-            // top-left of the main window rather than centred. Example: main window 1200 wide at
-            // Left 100, this window 400 wide gives 100 + 800/4 = 300.
-            Left = parentWindow.Left + (parentWindow.Width - ActualWidth) / 4;
-            Top = parentWindow.Top + (parentWindow.Height - ActualHeight) / 4;
+            // Offsets by half of the free space, so the window sits centred over the main window.
+            // Example: main window 1200 wide at Left 100, this window 400 wide gives
+            // 100 + 800/2 = 500.
+            Left = parentWindow.Left + (parentWindow.Width - ActualWidth) / 2;
+            Top = parentWindow.Top + (parentWindow.Height - ActualHeight) / 2;
         }
 
         void AboutControl_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
