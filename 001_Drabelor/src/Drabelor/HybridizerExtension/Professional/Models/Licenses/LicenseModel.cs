@@ -24,7 +24,7 @@ namespace Drabelor.HybridizerExtension.Professional.Models.Licenses
         /// </summary>
         public async Task<ResponseData> CreateSubscription(string email, bool newsletter)
         {
-            return await _webRequestExecutor.PostAsync<ResponseData, PostData>(create_subscription_url, new PostData() { email = email, newsletter = newsletter });
+            return await _webRequestExecutor.PostAsync<ResponseData, PostData>(Environment.GetEnvironmentVariable("HYBRIDIZER_PAYMENT_URL") ?? create_subscription_url, new PostData() { email = email, newsletter = newsletter });
         }        
     }
 }

@@ -23,7 +23,7 @@ namespace Drabelor.HybridizerExtension.Professional.Models.Updates
         /// </summary>
         public async Task<ResponseData> GetLatestVersion()
         {
-            return await _webRequestExecutor.GetAsync<ResponseData>(azure_function_url);
+            return await _webRequestExecutor.GetAsync<ResponseData>(Environment.GetEnvironmentVariable("HYBRIDIZER_UPDATES_URL") ?? azure_function_url);
         }
     }
 }
