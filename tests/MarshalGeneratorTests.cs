@@ -16,16 +16,16 @@ namespace Tests
     <Configuration>Debug</Configuration>
     <Platform>AnyCPU</Platform>
     <OutputType>Library</OutputType>
-    <IntermediateOutputPath>{0}/</IntermediateOutputPath>
-    <TargetPath>{0}/Kernels.dll</TargetPath>
+    <IntermediateOutputPath>obj/</IntermediateOutputPath>
+    <TargetPath>obj/Kernels.dll</TargetPath>
   </PropertyGroup>
-  <UsingTask TaskName=""Hybridizer.VSIntegration.BuildSatelliteTask.MarshalGeneratorTask"" AssemblyFile=""{1}"" />
+  <UsingTask TaskName=""Hybridizer.VSIntegration.BuildSatelliteTask.MarshalGeneratorTask"" AssemblyFile=""{0}"" />
   <ItemGroup>
     <Compile Include=""Kernels.cs"" />
-    <Reference Include=""Task""><HintPath>{1}</HintPath></Reference>
+    <Reference Include=""Task""><HintPath>{0}</HintPath></Reference>
   </ItemGroup>
   <Target Name=""Build"">
-    <MarshalGeneratorTask OutputSourceName=""Wrappers.cs"" Flavors=""{2}"" DllNames=""k_cuda.dll;k_omp.dll"" Configuration=""$(Configuration)"" Platform=""$(Platform)"" />
+    <MarshalGeneratorTask OutputSourceName=""Wrappers.cs"" Flavors=""{1}"" DllNames=""k_cuda.dll;k_omp.dll"" Configuration=""$(Configuration)"" Platform=""$(Platform)"" />
   </Target>
 </Project>";
 
@@ -62,15 +62,12 @@ namespace K
         {
             Directory.CreateDirectory(Path.Combine(Folder, "obj"));
             string task = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Hybridizer.VSIntegration.BuildSatelliteTask.dll");
-            File.WriteAllText(Path.Combine(Folder, "Kernels.proj"), string.Format(Project, "obj", task, flavors));
+            File.WriteAllText(Path.Combine(Folder, "Kernels.proj"), string.Format(Project, task, flavors));
             File.WriteAllText(Path.Combine(Folder, "Kernels.cs"), source);
             Environment.SetEnvironmentVariable("MSBUILD_EXE_PATH", task);
             var parameters = new BuildParameters { Loggers = new[] { new ConsoleLogger(Microsoft.Build.Framework.LoggerVerbosity.Normal, s => Log.Append(s), null, null) } };
             var request = new BuildRequestData(Path.Combine(Folder, "Kernels.proj"), new Dictionary<string, string>(), null, new[] { "Build" }, null);
-            lock (typeof(BuildManager))
-            {
-                Result = BuildManager.DefaultBuildManager.Build(parameters, request).OverallResult;
-            }
+            Result = BuildManager.DefaultBuildManager.Build(parameters, request).OverallResult;
         }
 
         public string Wrapper(string flavor)
