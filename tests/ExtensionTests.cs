@@ -5,6 +5,9 @@ using Drabelor.HybridizerExtension.Professional.Models;
 using Drabelor.HybridizerExtension.Professional.Models.CUDA;
 using Xunit;
 
+// The tests set process environment variables, which is not safe from parallel threads.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     public class ExtensionTests
