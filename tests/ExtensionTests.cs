@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using Drabelor.HybridizerExtension.Professional.Models;
 using Drabelor.HybridizerExtension.Professional.Models.CUDA;
+using Drabelor.HybridizerExtension.Professional.Models.Service;
+using hybridizer.developer.service;
 using Xunit;
 
 // The tests set process environment variables, which is not safe from parallel threads.
@@ -96,6 +98,26 @@ namespace Tests
 
             Assert.Equal(Path.Combine(folder, "Kernel.cu"), new VsPackageModel().GetFilePath(project, "KERNEL.CU"));
             Assert.Null(new VsPackageModel().GetFilePath(project, "other.cu"));
+        }
+
+        [Fact]
+        public void ServiceIsStartedOnceAndReceivesTheCommand()
+        {
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                new ServiceControl();
+                new ServiceControl().ExecuteCommand(Commands.UpdateCurrentSubscriptionSilent);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.Equal("Service manager: Drabelor Hybridizer Status started" + Environment.NewLine
+                + "Service manager: command 130 sent to Drabelor Hybridizer Status" + Environment.NewLine, output.ToString());
         }
     }
 }

@@ -2,6 +2,7 @@ using Drabelor.HybridizerExtension.Professional.Models;
 using Drabelor.HybridizerExtension.Professional.Models.CUDA;
 using Drabelor.HybridizerExtension.Professional.Models.Licenses;
 using Drabelor.HybridizerExtension.Professional.Models.Messaging;
+using Drabelor.HybridizerExtension.Professional.Models.Service;
 using Drabelor.HybridizerExtension.Professional.Models.Updates;
 using Drabelor.HybridizerExtension.Professional.ViewModels;
 using hybridizer.developer.service;
@@ -10,8 +11,9 @@ using System;
 namespace Extension
 {
     /// <summary>
-    /// The extension's models at work: toolkits, version, update check, trial request and one
-    /// status message. The argument is the email address that the trial is asked for.
+    /// The extension's models at work: toolkits, version, update check, trial request, a command
+    /// to the status service and one status message. The argument is the email address that the
+    /// trial is asked for.
     /// </summary>
     static class Program
     {
@@ -31,6 +33,7 @@ namespace Extension
             var trial = new LicenseModel(new WebRequestExecutor()).CreateSubscription(args[0], false).Result;
             Console.WriteLine("Trial for {0}: {1}, subscription: {2}", args[0], trial.Status, trial.data?.SubscriptionId);
 
+            new ServiceControl().ExecuteCommand(Commands.UpdateCurrentSubscrition);
             Console.WriteLine("Waiting for a status message...");
             var message = new MessageClient().WaitMessage<QueryLicenseResponse>();
             Console.WriteLine("Status message: {0}, HTTP {1}, licence {2} of {3} valid to {4}", message.Status, message.HttpStatusCode, message.data?.License, message.data?.Name, message.data?.ValidTo);
