@@ -36,6 +36,7 @@ namespace Drabelor.HybridizerExtension.Professional.Views
 
         void RotatingCube_Loaded(object sender, RoutedEventArgs e)
         {
+            RotatingCube.Navigate(new Uri(System.IO.Path.Combine(new VsPackageModel().AssemblyDirectory, "RotatingCube.html")));
         }
 
         private void AboutControl_Loaded(object sender, RoutedEventArgs e)
