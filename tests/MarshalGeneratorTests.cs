@@ -2,6 +2,7 @@ extern alias BuildTask;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Microsoft.Build.Execution;
 using Microsoft.Build.Logging;
@@ -64,10 +65,15 @@ namespace K
             string task = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Hybridizer.VSIntegration.BuildSatelliteTask.dll");
             File.WriteAllText(Path.Combine(Folder, "Kernels.proj"), string.Format(Project, task, flavors));
             File.WriteAllText(Path.Combine(Folder, "Kernels.cs"), source);
+            Result = Build(task);
+        }
+
+        public BuildResultCode Build(string task)
+        {
             Environment.SetEnvironmentVariable("MSBUILD_EXE_PATH", task);
             var parameters = new BuildParameters { Loggers = new[] { new ConsoleLogger(Microsoft.Build.Framework.LoggerVerbosity.Normal, s => Log.Append(s), null, null) } };
             var request = new BuildRequestData(Path.Combine(Folder, "Kernels.proj"), new Dictionary<string, string>(), null, new[] { "Build" }, null);
-            Result = BuildManager.DefaultBuildManager.Build(parameters, request).OverallResult;
+            return BuildManager.DefaultBuildManager.Build(parameters, request).OverallResult;
         }
 
         public string Wrapper(string flavor)
@@ -161,6 +167,19 @@ namespace K
             Assert.Equal(BuildResultCode.Success, build.Result);
             Assert.Contains("Compilation failed => run regular build for details", build.Log.ToString());
             Assert.False(File.Exists(Path.Combine(build.Folder, "Wrappers.CUDA.cs")));
+        }
+
+        [Fact]
+        public void RebuildInTheSameHostRefreshesAStaleReferenceCopyAndLoadsNoCompiledAssembly()
+        {
+            var build = new KernelsBuild();
+            string task = typeof(BuildTask::Hybridizer.VSIntegration.BuildSatelliteTask.MarshalGeneratorTask).Assembly.Location, copy = Path.Combine(build.Folder, "obj", Path.GetFileName(task));
+            File.WriteAllText(copy, "older build");
+            File.SetLastWriteTimeUtc(copy, new DateTime(2000, 1, 1));
+
+            Assert.True(build.Build(task) == BuildResultCode.Success, build.Log.ToString());
+            Assert.Equal(File.ReadAllBytes(task), File.ReadAllBytes(copy));
+            Assert.DoesNotContain(AppDomain.CurrentDomain.GetAssemblies().Concat(AppDomain.CurrentDomain.ReflectionOnlyGetAssemblies()), a => a.GetName().Name.StartsWith("ReflectionOnlyCompiled"));
         }
 
         [Fact]

@@ -10,7 +10,7 @@ using System.Text;
 namespace Hybridizer.VSIntegration.BuildSatelliteTask
 {
     [Serializable]
-    public class MarshalGenerator
+    public class MarshalGenerator : MarshalByRefObject
     {
         /// <summary>
         /// Resolves dependencies for reflection-only loads, first by scanning the requesting

@@ -103,9 +103,8 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                     // separator; for example "obj\Debug\" plus "Foo.dll" gives
                     // "obj\Debug\Foo.dll".
                     string targetPath = instance.GetPropertyValue("IntermediateOutputPath") + refFile.Name;
-                    // An existing copy is never refreshed, so a reference that changed after its
-                    // first copy keeps the older file in the intermediate folder.
-                    if (!System.IO.File.Exists(targetPath))
+                    // An existing copy is refreshed when the reference was written after it.
+                    if (!System.IO.File.Exists(targetPath) || System.IO.File.GetLastWriteTimeUtc(targetPath) < refFile.LastWriteTimeUtc)
                     {
                         System.IO.File.Copy(refFile.FullName, targetPath, true);
                     }
@@ -120,6 +119,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                 {
                     return Path.IsPathRooted(pii.EvaluatedInclude) ? pii.EvaluatedInclude : proj.DirectoryPath + Path.DirectorySeparatorChar + pii.EvaluatedInclude;
                 }).ToArray();
+            proj.ProjectCollection.UnloadProject(proj);
 
             // Each referenced project is evaluated with the same Configuration and Platform so its
             // TargetPath matches the current build.
@@ -130,12 +130,13 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                 lib.SetGlobalProperty("Platform", Platform);
                 lib.ReevaluateIfNecessary();
                 Microsoft.Build.Execution.ProjectInstance libInstance = lib.CreateProjectInstance();
+                lib.ProjectCollection.UnloadProject(lib);
                 // The referenced project's built output is assumed to exist already; if it is
                 // missing, the copy below throws.
                 referenceCollection.Add(libInstance.GetPropertyValue("TargetPath"));
                 System.IO.FileInfo refFile = new System.IO.FileInfo(libInstance.GetPropertyValue("TargetPath"));
                 string targetPath = instance.GetPropertyValue("IntermediateOutputPath") + refFile.Name;
-                if (!System.IO.File.Exists(targetPath))
+                if (!System.IO.File.Exists(targetPath) || System.IO.File.GetLastWriteTimeUtc(targetPath) < refFile.LastWriteTimeUtc)
                 {
                     System.IO.File.Copy(refFile.FullName, targetPath, true);
                 }
@@ -178,7 +179,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                 {
                     // The return value reports whether the generated marshalling source changed,
                     // and it becomes the task result.
-                    bIsModified = generator.Generate(res.CompiledAssembly.Location, flavors, dllNames, outputSource);
+                    bIsModified = generator.Generate(res.PathToAssembly, flavors, dllNames, outputSource);
                 }
                 catch (System.Exception e)
                 {
