@@ -177,15 +177,14 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                 bool bIsModified = false;
                 try
                 {
-                    // The return value reports whether the generated marshalling source changed,
-                    // and it becomes the task result.
+                    // Generate returns true whenever it does not throw, whether or not the
+                    // generated marshalling source changed, and that becomes the task result.
                     bIsModified = generator.Generate(res.PathToAssembly, flavors, dllNames, outputSource);
                 }
                 catch (System.Exception e)
                 {
                     Log.LogErrorFromException(e);
-                    // On failure the method returns before AppDomain.Unload, so the domain stays
-                    // loaded.
+                    AppDomain.Unload(seederAppDomain);
                     return false;
                 }
                 AppDomain.Unload(seederAppDomain);
