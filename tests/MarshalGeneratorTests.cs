@@ -55,6 +55,7 @@ namespace K
 
         public readonly string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         public readonly StringBuilder Log = new StringBuilder();
+        public readonly string Task = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Hybridizer.VSIntegration.BuildSatelliteTask.dll");
         public readonly BuildResultCode Result;
 
         public KernelsBuild() : this("CUDA;OMP", Kernels) { }
@@ -62,15 +63,14 @@ namespace K
         internal KernelsBuild(string flavors, string source)
         {
             Directory.CreateDirectory(Path.Combine(Folder, "obj"));
-            string task = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Hybridizer.VSIntegration.BuildSatelliteTask.dll");
-            File.WriteAllText(Path.Combine(Folder, "Kernels.proj"), string.Format(Project, task, flavors));
+            File.WriteAllText(Path.Combine(Folder, "Kernels.proj"), string.Format(Project, Task, flavors));
             File.WriteAllText(Path.Combine(Folder, "Kernels.cs"), source);
-            Result = Build(task);
+            Result = Build();
         }
 
-        public BuildResultCode Build(string task)
+        public BuildResultCode Build()
         {
-            Environment.SetEnvironmentVariable("MSBUILD_EXE_PATH", task);
+            Environment.SetEnvironmentVariable("MSBUILD_EXE_PATH", Task);
             var parameters = new BuildParameters { Loggers = new[] { new ConsoleLogger(Microsoft.Build.Framework.LoggerVerbosity.Normal, s => Log.Append(s), null, null) } };
             var request = new BuildRequestData(Path.Combine(Folder, "Kernels.proj"), new Dictionary<string, string>(), null, new[] { "Build" }, null);
             return BuildManager.DefaultBuildManager.Build(parameters, request).OverallResult;
@@ -173,12 +173,12 @@ namespace K
         public void RebuildInTheSameHostRefreshesAStaleReferenceCopyAndLoadsNoCompiledAssembly()
         {
             var build = new KernelsBuild();
-            string task = typeof(BuildTask::Hybridizer.VSIntegration.BuildSatelliteTask.MarshalGeneratorTask).Assembly.Location, copy = Path.Combine(build.Folder, "obj", Path.GetFileName(task));
+            string copy = Path.Combine(build.Folder, "obj", Path.GetFileName(build.Task));
             File.WriteAllText(copy, "older build");
             File.SetLastWriteTimeUtc(copy, new DateTime(2000, 1, 1));
 
-            Assert.True(build.Build(task) == BuildResultCode.Success, build.Log.ToString());
-            Assert.Equal(File.ReadAllBytes(task), File.ReadAllBytes(copy));
+            Assert.True(build.Build() == BuildResultCode.Success, build.Log.ToString());
+            Assert.Equal(File.ReadAllBytes(build.Task), File.ReadAllBytes(copy));
             Assert.DoesNotContain(AppDomain.CurrentDomain.GetAssemblies().Concat(AppDomain.CurrentDomain.ReflectionOnlyGetAssemblies()), a => a.GetName().Name.StartsWith("ReflectionOnlyCompiled"));
         }
 
