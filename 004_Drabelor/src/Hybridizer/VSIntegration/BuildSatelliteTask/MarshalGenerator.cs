@@ -51,8 +51,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                 {
                     // An assembly loaded for execution cannot stand in for a reflection-only one,
                     // so it is reloaded into the reflection-only context from its location.
-                    Assembly newAssembly = Assembly.ReflectionOnlyLoadFrom(assembly.Location);
-                    return newAssembly;
+                    return Assembly.ReflectionOnlyLoadFrom(assembly.Location);
                 }
             }
             // Returning null lets the runtime report the dependency as unresolved.
@@ -106,7 +105,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                     {
                         // The attribute is read from its metadata because reflection-only members
                         // cannot instantiate custom attributes.
-                        EntryPointAttribute epat = (EntryPointAttribute)mi.GetCustomAttributeFromData<EntryPointAttribute>();
+                        EntryPointAttribute epat = mi.GetCustomAttributeFromData<EntryPointAttribute>();
                         if (epat != null)
                         {
                             StringBuilder sbmi = new StringBuilder();
@@ -290,7 +289,6 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                         while (nt != null)
                         {
                             ns += "\t";
-                            bool temp;
                             string isPublic = "";
                             // If the containing type is public (like typeof(Program) if t=typeof(Program.Kernel))
                             // , make sure the kernel is directly visible given it's public modifier.
@@ -300,7 +298,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                             }
                             // A partial declaration must use the same kind keyword as the
                             // original, so class, interface or struct is chosen from the type.
-                            wrapper = string.Format(ns + "{3}partial {0} {1} {2}" + Environment.NewLine, (nt.IsClass ? "class" : (nt.IsInterface ? "interface" : "struct")), TypeName(nt, out temp), "{", isPublic) + wrapper;
+                            wrapper = string.Format(ns + "{3}partial {0} {1} {2}" + Environment.NewLine, (nt.IsClass ? "class" : (nt.IsInterface ? "interface" : "struct")), TypeName(nt, out _), "{", isPublic) + wrapper;
                             ends += "}";
                             nt = nt.DeclaringType;
                         }
@@ -450,7 +448,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
             else if (flavor == "OMP" || flavor == "AVX" || flavor == "PHI")
             {
                 // L'entryPoint dépend directement de l'attribut EntryPoint que l'utilisateur a donné arbitrairement à un kernel
-                EntryPointAttribute epat = (EntryPointAttribute)mi.GetCustomAttributeFromData<EntryPointAttribute>();
+                EntryPointAttribute epat = mi.GetCustomAttributeFromData<EntryPointAttribute>();
                 if (epat == null)
                 {
                     // Reached only if the kernel lacks its entry point attribute, which the caller
@@ -480,7 +478,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
 
         private string GetEntryPoint(MethodInfo mi)
         {
-            EntryPointAttribute epat = (EntryPointAttribute)mi.GetCustomAttributeFromData<EntryPointAttribute>();
+            EntryPointAttribute epat = mi.GetCustomAttributeFromData<EntryPointAttribute>();
             if (epat == null)
             {
                 throw new System.ApplicationException();

@@ -123,9 +123,9 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
 
             // Each referenced project is evaluated with the same Configuration and Platform so its
             // TargetPath matches the current build.
-            foreach (string @projRef in projRefs)
+            foreach (string projRef in projRefs)
             {
-                Microsoft.Build.Evaluation.Project lib = new Microsoft.Build.Evaluation.Project(@projRef);
+                Microsoft.Build.Evaluation.Project lib = new Microsoft.Build.Evaluation.Project(projRef);
                 lib.SetGlobalProperty("Configuration", Configuration);
                 lib.SetGlobalProperty("Platform", Platform);
                 lib.ReevaluateIfNecessary();
@@ -174,12 +174,12 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                 // The generator is created in a separate domain so the compiled assembly it loads
                 // can be released by unloading that domain afterwards.
                 MarshalGenerator generator = (MarshalGenerator)seederAppDomain.CreateInstanceFromAndUnwrap(GetType().Assembly.Location, "Hybridizer.VSIntegration.BuildSatelliteTask.MarshalGenerator");
-                bool bIsModified = false;
+                bool generated = false;
                 try
                 {
                     // Generate returns true whenever it does not throw, whether or not the
                     // generated marshalling source changed, and that becomes the task result.
-                    bIsModified = generator.Generate(res.PathToAssembly, flavors, dllNames, outputSource);
+                    generated = generator.Generate(res.PathToAssembly, flavors, dllNames, outputSource);
                 }
                 catch (System.Exception e)
                 {
@@ -190,7 +190,7 @@ namespace Hybridizer.VSIntegration.BuildSatelliteTask
                 AppDomain.Unload(seederAppDomain);
                 Log.LogMessageFromText(string.Format("cp.OutputAssembly = {0}", cp.OutputAssembly), Microsoft.Build.Framework.MessageImportance.Normal);
                 Console.Out.WriteLine(string.Format("cp.OutputAssembly = {0}", cp.OutputAssembly));
-                return bIsModified;
+                return generated;
             }
         }
     }
