@@ -20,7 +20,7 @@ namespace Drabelor.HybridizerExtension.Professional.Models.CUDA
         /// </summary>
         public List<CUDAVersion> GetCUDAVersions()
         {
-            var tempResult = new List<CUDAVersion>();
+            var versions = new List<CUDAVersion>();
 
             var path_v8_0 = Environment.GetEnvironmentVariable("CUDA_PATH_V8_0");
 
@@ -29,8 +29,7 @@ namespace Drabelor.HybridizerExtension.Professional.Models.CUDA
             // Version 8.0 is left out when the Visual Studio version string is exactly "15.0".
             if (Directory.Exists(path_v8_0) && vsVersion != "15.0")
             {
-                var v80 = new CUDAVersion80(path_v8_0);
-                tempResult.Add(v80);
+                versions.Add(new CUDAVersion80(path_v8_0));
             }
 
             var path_v9_0 = Environment.GetEnvironmentVariable("CUDA_PATH_V9_0");
@@ -38,19 +37,17 @@ namespace Drabelor.HybridizerExtension.Professional.Models.CUDA
 
             if (Directory.Exists(path_v9_0))
             {
-                var v90 = new CUDAVersion90(path_v9_0);
-                tempResult.Add(v90);
+                versions.Add(new CUDAVersion90(path_v9_0));
             }
 
             var path_v9_1 = Environment.GetEnvironmentVariable("CUDA_PATH_V9_1");
 
-            if (Directory.Exists(Environment.GetEnvironmentVariable("CUDA_PATH_V9_1")))
+            if (Directory.Exists(path_v9_1))
             {
-                var v91 = new CUDAVersion91(path_v9_1);
-                tempResult.Add(v91);
+                versions.Add(new CUDAVersion91(path_v9_1));
             }
 
-            return tempResult;
+            return versions;
         }
     }
 }

@@ -20,11 +20,9 @@ namespace Drabelor.HybridizerExtension.Professional.Models.Messaging
                 pipeClient.Connect();
                 using (var sr = new StreamReader(pipeClient))
                 {
-                    string temp;
                     // ReadToEnd returns only after the server closes its end, so each message
                     // needs its own connection.
-                    temp = sr.ReadToEnd();
-                    return JsonConvert.DeserializeObject<T>(temp);
+                    return JsonConvert.DeserializeObject<T>(sr.ReadToEnd());
                 }
             }
         }
