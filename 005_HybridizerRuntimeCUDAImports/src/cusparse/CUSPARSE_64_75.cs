@@ -2,7 +2,7 @@ using System.Security;
 
 namespace Hybridizer.Runtime.CUDAImports.cusparse
 {
-    public partial class CUBSPARSE_64_75
+    public partial class CUSPARSE_64_75
     {
 
     }

@@ -3,7 +3,7 @@ namespace Hybridizer.Runtime.CUDAImports.cusparse
     /// <summary>
     /// Empty type; it holds no members and declares no behavior.
     /// </summary>
-    public class CUBSPARSE_64_80
+    public class CUSPARSE_64_80
     {
     }
 }
